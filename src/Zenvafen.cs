@@ -6,9 +6,6 @@ public enum Video {
 	CampNou,
 	Montjuic,
 	SagradaFamilia,
-	/// <summary>
-	/// Montjuic has no tag in Update, so only a direct PlayVideo call reaches it.
-	/// </summary>
 	TorreAgbar,
 };
 
@@ -87,6 +84,8 @@ public class Zenvafen : MonoBehaviour {
 					PlayVideo(Video.Zenvafen);
 				} else if(hit.transform.CompareTag("CampNou")) {
 					PlayVideo(Video.CampNou);
+				} else if(hit.transform.CompareTag("Montjuic")) {
+					PlayVideo(Video.Montjuic);
 				} else if(hit.transform.CompareTag("SagradaFamilia")) {
 					PlayVideo(Video.SagradaFamilia);
 				} else if(hit.transform.CompareTag("TorreAgbar")) {
