@@ -105,10 +105,10 @@ public class Zenvafen : MonoBehaviour {
 	}
 	
 	void OnGUI () {
-		mainButtonWidth = fixedButtonSize * 2 * 2;
 		// Sizes are given per 1000 px of screen width. For example, 128 on a 720 px wide screen
 		// gives 92.16 px.
 		fixedButtonSize = buttonSize * (Screen.width / 1000f);
+		mainButtonWidth = fixedButtonSize * 2 * 2;
 		
 		fixedLanguageButtonSize = languageButtonSize * (Screen.width / 1000f);
 		
