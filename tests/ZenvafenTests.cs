@@ -19,13 +19,17 @@ public class ZenvafenTests {
 		Console.SetOut(console);
 	}
 
-	// Runs the frames on a new Zenvafen, as the player does, and returns what they printed.
-	string[] Run(params string[] commands) {
+	// Does the work on a new Zenvafen, loaded as the player does, and returns what it printed.
+	string[] Printed(Action<Zenvafen> work) {
 		Zenvafen app = Player.Load();
 		console.GetStringBuilder().Clear();
-		foreach(string command in commands)
-			Player.Frame(app, command);
+		work(app);
 		return console.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	// Runs the frames, as the player does, and returns what they printed.
+	string[] Run(params string[] commands) {
+		return Printed(app => Array.ForEach(commands, command => Player.Frame(app, command)));
 	}
 
 	// What the engine did, less the draws.
@@ -43,12 +47,8 @@ public class ZenvafenTests {
 
 	[Fact]
 	public void PlayVideoPlaysEachMovieInLandscape() {
-		Zenvafen app = Player.Load();
-		console.GetStringBuilder().Clear();
-		foreach(Video video in Enum.GetValues<Video>())
-			app.PlayVideo(video);
 		string[] movies = { "Zenvafen.mp4", "Camp Nou.mp4", "Montjuic.mp4", "Sagrada Familia.mp4", "Torre Agbar.mp4" };
-		Assert.Equal(movies.SelectMany(movie => new[] { "Screen.orientation LandscapeLeft", "PlayFullScreenMovie " + movie }), console.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
+		Assert.Equal(movies.SelectMany(movie => new[] { "Screen.orientation LandscapeLeft", "PlayFullScreenMovie " + movie }), Printed(app => Array.ForEach(Enum.GetValues<Video>(), app.PlayVideo)));
 	}
 
 	[Fact]
