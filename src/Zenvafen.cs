@@ -220,8 +220,8 @@ public class Zenvafen : MonoBehaviour {
 	/// Unity passes true here when the app gains focus, so the flash flag is cleared on regaining
 	/// focus.
 	/// </summary>
-	void OnApplicationFocus(bool pause) {
-		if(pause) {
+	void OnApplicationFocus(bool hasFocus) {
+		if(hasFocus) {
 			mFlashEnabled = false;
 		
 		}
